@@ -21,6 +21,11 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
     /// </summary>
     private QuasaLia.WADAL.Management.Administrators adminDAL = new QuasaLia.WADAL.Management.Administrators();
 
+    /// <summary>
+    /// 站内消息数据操作
+    /// </summary>
+    private QuasaLia.WADAL.Users.Message msgDAL = new QuasaLia.WADAL.Users.Message();
+
     // <summary>
     /// 页面重载
     /// </summary>
@@ -205,6 +210,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             // The notice starts as unread, addressed to the affected user as a system message.
             msg.Status = MessageStatus.NoRead.ToString();
             msg.To = userID;
+            msgDAL.Add(msg);
 
             #endregion 禁用评论
         }
@@ -237,6 +243,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             msg.MsgCategory = MessageCategory.SystemMessage.ToString();
             msg.Status = MessageStatus.NoRead.ToString();
             msg.To = userID;
+            msgDAL.Add(msg);
 
             #endregion 激活评论
         }

@@ -1,0 +1,32 @@
+-- 站点数据库结构，可重复载入
+CREATE TABLE IF NOT EXISTS Users (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  LoginName VARCHAR(50) NOT NULL,
+  Status VARCHAR(20) NOT NULL DEFAULT 'Active',
+  CommentStataus BOOL NOT NULL DEFAULT 1,
+  MessageStatus BOOL NOT NULL DEFAULT 1
+);
+CREATE TABLE IF NOT EXISTS Administrators (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  LoginName VARCHAR(50) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO Administrators (ID, LoginName) VALUES (1, 'admin');
+CREATE TABLE IF NOT EXISTS OperationalTransaction (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  CreatedBy VARCHAR(50),
+  CreateTime DATETIME,
+  LoginName VARCHAR(50),
+  OperationDescription VARCHAR(200),
+  OperationResult VARCHAR(50),
+  OperationType VARCHAR(50)
+);
+CREATE TABLE IF NOT EXISTS Message (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  Content VARCHAR(500),
+  CreatedBy VARCHAR(50),
+  CreatedTime DATETIME,
+  `From` INT,
+  MsgCategory VARCHAR(50),
+  Status VARCHAR(20),
+  `To` INT
+);
