@@ -23,5 +23,8 @@ if [ "$1" != test ]; then
   wait $site
   exit
 fi
-curl -s -o /dev/null --retry 30 --retry-connrefused --retry-delay 1 http://127.0.0.1:8080/Login.aspx
+for i in $(seq 60); do
+  curl -sf -o /dev/null http://127.0.0.1:8080/Login.aspx && break
+  sleep 1
+done
 dotnet test tests
