@@ -54,7 +54,7 @@ namespace QuasaLia.WADAL.Users
         /// </summary>
         public DataTable GetList(string strWhere)
         {
-            string sql = "SELECT ID, LoginName, Status, CommentStataus, MessageStatus FROM Users";
+            string sql = "SELECT ID, LoginName, Status, CommentStatus, MessageStatus FROM Users";
             if (strWhere.Trim() != "")
             {
                 sql += " WHERE " + strWhere;
@@ -67,7 +67,7 @@ namespace QuasaLia.WADAL.Users
         /// </summary>
         public QuasaLia.WAModel.Users.User GetModel(int ID)
         {
-            DataTable table = DbHelper.Query("SELECT Status, CommentStataus, MessageStatus FROM Users WHERE ID = @ID", new MySqlParameter("@ID", ID));
+            DataTable table = DbHelper.Query("SELECT Status, CommentStatus, MessageStatus FROM Users WHERE ID = @ID", new MySqlParameter("@ID", ID));
             if (table.Rows.Count == 0)
             {
                 return null;
@@ -76,7 +76,7 @@ namespace QuasaLia.WADAL.Users
             QuasaLia.WAModel.Users.User model = new QuasaLia.WAModel.Users.User();
             model.ID = ID;
             model.Status = row["Status"].ToString();
-            model.CommentStataus = System.Convert.ToBoolean(row["CommentStataus"]);
+            model.CommentStatus = System.Convert.ToBoolean(row["CommentStatus"]);
             model.MessageStatus = System.Convert.ToBoolean(row["MessageStatus"]);
             return model;
         }
@@ -86,9 +86,9 @@ namespace QuasaLia.WADAL.Users
         /// </summary>
         public bool Update(QuasaLia.WAModel.Users.User model)
         {
-            return DbHelper.ExecuteSql("UPDATE Users SET Status = @Status, CommentStataus = @CommentStataus, MessageStatus = @MessageStatus WHERE ID = @ID",
+            return DbHelper.ExecuteSql("UPDATE Users SET Status = @Status, CommentStatus = @CommentStatus, MessageStatus = @MessageStatus WHERE ID = @ID",
                 new MySqlParameter("@Status", model.Status),
-                new MySqlParameter("@CommentStataus", model.CommentStataus),
+                new MySqlParameter("@CommentStatus", model.CommentStatus),
                 new MySqlParameter("@MessageStatus", model.MessageStatus),
                 new MySqlParameter("@ID", model.ID)) > 0;
         }

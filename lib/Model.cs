@@ -35,7 +35,7 @@ namespace QuasaLia.WAModel.Users
         /// <summary>用户状态</summary>
         public string Status { get; set; }
         /// <summary>是否允许评论</summary>
-        public bool CommentStataus { get; set; }
+        public bool CommentStatus { get; set; }
         /// <summary>是否允许发送消息</summary>
         public bool MessageStatus { get; set; }
     }

@@ -80,9 +80,9 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             }
 
             // 禁用或激活用户评论
-            if (user.CommentStataus == true)
+            if (user.CommentStatus == true)
             {
-                // CommentStataus true means commenting is allowed, so the link offers to disable
+                // CommentStatus true means commenting is allowed, so the link offers to disable
                 // it.
                 LinkButton lbtnUserCommentStatus = e.Row.FindControl("lblDisableComment") as LinkButton;
                 lbtnUserCommentStatus.Text = "禁用评论";
@@ -184,9 +184,9 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
 
             User user = dalUser.GetModel(userID);
 
-            // Only CommentStataus changes. Status and MessageStatus keep the values loaded by
+            // Only CommentStatus changes. Status and MessageStatus keep the values loaded by
             // GetModel.
-            user.CommentStataus = false;
+            user.CommentStatus = false;
 
             dalUser.Update(user);
 
@@ -222,7 +222,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
 
             User user = dalUser.GetModel(userID);
 
-            user.CommentStataus = true;
+            user.CommentStatus = true;
 
             dalUser.Update(user);
 

@@ -43,7 +43,7 @@ public class FrontendUserManagementTests
     /// </summary>
     private static int AddUser(string status, int comment, int message)
     {
-        int userID = int.Parse(Scalar("INSERT INTO Users (LoginName, Status, CommentStataus, MessageStatus) VALUES ('', @p0, @p1, @p2); SELECT LAST_INSERT_ID()", status, comment, message));
+        int userID = int.Parse(Scalar("INSERT INTO Users (LoginName, Status, CommentStatus, MessageStatus) VALUES ('', @p0, @p1, @p2); SELECT LAST_INSERT_ID()", status, comment, message));
         Scalar("UPDATE Users SET LoginName = CONCAT('user', ID) WHERE ID = @p0", userID);
         return userID;
     }
@@ -127,7 +127,7 @@ public class FrontendUserManagementTests
             Assert.Equal(step[0], Link(userID, link).Groups[2].Value);
             Submit("__EVENTTARGET", Link(userID, link).Groups[1].Value);
 
-            Assert.Equal(step[1], Scalar("SELECT CONCAT_WS(',', Status, CommentStataus, MessageStatus) FROM Users WHERE ID = @p0", userID));
+            Assert.Equal(step[1], Scalar("SELECT CONCAT_WS(',', Status, CommentStatus, MessageStatus) FROM Users WHERE ID = @p0", userID));
             Assert.Equal(step[2], Link(userID, link).Groups[2].Value);
             Assert.Equal((++records).ToString(), Scalar("SELECT COUNT(*) FROM OperationalTransaction"));
             Assert.Equal("admin,admin," + step[3] + ",AdminOperation", Scalar("SELECT CONCAT_WS(',', CreatedBy, LoginName, OperationResult, OperationType) FROM OperationalTransaction ORDER BY ID DESC LIMIT 1"));
