@@ -12,8 +12,8 @@
         <asp:TemplateField HeaderText="操作">
             <ItemTemplate>
                 <asp:LinkButton ID="lbtnDisableUser" runat="server" CommandArgument='<%# Eval("ID") %>' />
-                <asp:LinkButton ID="lblDisableComment" runat="server" CommandArgument='<%# Eval("ID") %>' />
-                <asp:LinkButton ID="lblDisableMessage" runat="server" CommandArgument='<%# Eval("ID") %>' />
+                <asp:LinkButton ID="lbtnDisableComment" runat="server" CommandArgument='<%# Eval("ID") %>' />
+                <asp:LinkButton ID="lbtnDisableMessage" runat="server" CommandArgument='<%# Eval("ID") %>' />
             </ItemTemplate>
         </asp:TemplateField>
     </Columns>

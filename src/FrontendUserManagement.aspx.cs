@@ -84,13 +84,13 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             {
                 // CommentStatus true means commenting is allowed, so the link offers to disable
                 // it.
-                LinkButton lbtnUserCommentStatus = e.Row.FindControl("lblDisableComment") as LinkButton;
+                LinkButton lbtnUserCommentStatus = e.Row.FindControl("lbtnDisableComment") as LinkButton;
                 lbtnUserCommentStatus.Text = "禁用评论";
                 lbtnUserCommentStatus.CommandName = "DISABLECOMMENT";
             }
             else
             {
-                LinkButton lbtnUserCommentStatus = e.Row.FindControl("lblDisableComment") as LinkButton;
+                LinkButton lbtnUserCommentStatus = e.Row.FindControl("lbtnDisableComment") as LinkButton;
                 lbtnUserCommentStatus.Text = "激活评论";
                 lbtnUserCommentStatus.CommandName = "ENABLECOMMENT";
             }
@@ -100,13 +100,13 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             {
                 // MessageStatus true means sending messages is allowed, so the link offers to
                 // disable it.
-                LinkButton lbtnUserMessageStatus = e.Row.FindControl("lblDisableMessage") as LinkButton;
+                LinkButton lbtnUserMessageStatus = e.Row.FindControl("lbtnDisableMessage") as LinkButton;
                 lbtnUserMessageStatus.Text = "禁用消息";
                 lbtnUserMessageStatus.CommandName = "DISABLEMESSAGE";
             }
             else
             {
-                LinkButton lbtnUserMessageStatus = e.Row.FindControl("lblDisableMessage") as LinkButton;
+                LinkButton lbtnUserMessageStatus = e.Row.FindControl("lbtnDisableMessage") as LinkButton;
                 lbtnUserMessageStatus.Text = "激活消息";
                 lbtnUserMessageStatus.CommandName = "ENABLEMESSAGE";
             }

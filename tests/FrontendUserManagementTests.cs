@@ -94,11 +94,11 @@ public class FrontendUserManagementTests
         SignIn("admin123");
 
         Assert.Equal("禁用用户", Link(active, "lbtnDisableUser").Groups[2].Value);
-        Assert.Equal("激活评论", Link(active, "lblDisableComment").Groups[2].Value);
-        Assert.Equal("禁用消息", Link(active, "lblDisableMessage").Groups[2].Value);
+        Assert.Equal("激活评论", Link(active, "lbtnDisableComment").Groups[2].Value);
+        Assert.Equal("禁用消息", Link(active, "lbtnDisableMessage").Groups[2].Value);
         Assert.Equal("激活用户", Link(disabled, "lbtnDisableUser").Groups[2].Value);
-        Assert.Equal("禁用评论", Link(disabled, "lblDisableComment").Groups[2].Value);
-        Assert.Equal("激活消息", Link(disabled, "lblDisableMessage").Groups[2].Value);
+        Assert.Equal("禁用评论", Link(disabled, "lbtnDisableComment").Groups[2].Value);
+        Assert.Equal("激活消息", Link(disabled, "lbtnDisableMessage").Groups[2].Value);
     }
 
     [Fact]
@@ -144,13 +144,13 @@ public class FrontendUserManagementTests
     [Fact]
     public void CommentSwitchTogglesCommentingAndNotifiesTheUser()
     {
-        int userID = Switch("lblDisableComment", "禁用评论", "Active,0,1", "激活评论");
+        int userID = Switch("lbtnDisableComment", "禁用评论", "Active,0,1", "激活评论");
         Assert.Equal("2", Scalar("SELECT COUNT(*) FROM Message WHERE `To` = @p0 AND `From` = (SELECT ID FROM Administrators WHERE LoginName = 'admin') AND MsgCategory = 'SystemMessage' AND Status = 'NoRead'", userID));
     }
 
     [Fact]
     public void MessageSwitchTogglesMessaging()
     {
-        Switch("lblDisableMessage", "禁用消息", "Active,1,0", "激活消息");
+        Switch("lbtnDisableMessage", "禁用消息", "Active,1,0", "激活消息");
     }
 }
