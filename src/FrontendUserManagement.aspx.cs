@@ -26,7 +26,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
     /// </summary>
     private QuasaLia.WADAL.Users.Message msgDAL = new QuasaLia.WADAL.Users.Message();
 
-    // <summary>
+    /// <summary>
     /// 页面重载
     /// </summary>
     /// <param name="sender"></param>
@@ -41,7 +41,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
         }
     }
 
-    // <summary>
+    /// <summary>
     /// 绑定列表数据
     /// </summary>
     private void BindUserList()
@@ -172,7 +172,7 @@ public partial class SystemAdmin_FrontendUserManagement : System.Web.UI.Page
             transaction.OperationType = OperationType.AdminOperation.ToString();
             otDAL.Add(transaction);
 
-            #endregion 激活
+            #endregion 激活用户
         }
 
         // 禁用和激活用户评论
